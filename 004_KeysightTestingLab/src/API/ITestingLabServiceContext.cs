@@ -1,0 +1,7 @@
+namespace Keysight.TestingLab.API
+{
+    public interface ITestingLabServiceContext
+    {
+        T GetService<T>();
+    }
+}

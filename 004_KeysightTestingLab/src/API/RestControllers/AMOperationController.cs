@@ -1,0 +1,23 @@
+using Keysight.TestingLab.Common.Entities;
+using System.Web.Http.Cors;
+using Keysight.TestingLab.API.Sever.RestControllers;
+
+namespace Keysight.TestingLab.API.RestControllers
+{
+    [EnableCors(origins: "*", headers: "*", methods: "*")]
+    public class AMOperationController : AbstractRestController
+    {
+        public Application Get()
+        {
+            Application app = new Application();
+            app.Name = "Hello";
+            return app;
+        }
+
+        public void Put()
+        {
+            var instance = ApplicationMasterRunner.Instance;
+            instance.Stop();
+        }
+    }
+}

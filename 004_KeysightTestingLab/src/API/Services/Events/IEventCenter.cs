@@ -1,0 +1,17 @@
+using Keysight.TestingLab.Common.Contexts;
+using System;
+
+namespace Keysight.TestingLab.API.Services.Events
+{
+    public interface IEventCenter
+    {
+        string RegisterEvent(ITestingLabCallableEvent eventHandler);
+
+        void MessageReceived(EventMessageContext reponse);
+    }
+
+    public interface ITestingLabCallableEvent
+    {
+        void Callback(String response);
+    }
+}

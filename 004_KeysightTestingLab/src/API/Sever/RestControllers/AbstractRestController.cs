@@ -1,0 +1,10 @@
+using Keysight.TestingLab.API.Pipeline;
+using System.Web.Http;
+
+namespace Keysight.TestingLab.API.Sever.RestControllers
+{
+    public abstract class AbstractRestController : ApiController
+    {
+        protected TestingLabServiceContext testingLabServiceContext = TestingLabServiceContext.Instance;
+    }
+}

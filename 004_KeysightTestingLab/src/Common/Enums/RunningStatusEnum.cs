@@ -1,0 +1,10 @@
+namespace Keysight.TestingLab.Common.Enums
+{
+    public enum RunningStatusEnum
+    {
+        WAITING,
+        DOWNLOADING,
+        RUNNING,
+        STOPPED
+    }
+}

@@ -1,0 +1,10 @@
+namespace Keysight.TestingLab.Common.Enums
+{
+    public enum TestJobStatusEnum
+    {
+        QUEUED,
+        WAITING,
+        RUNNING,
+        FINISHED
+    }
+}

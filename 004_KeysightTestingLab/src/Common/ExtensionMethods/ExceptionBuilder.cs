@@ -1,0 +1,43 @@
+using System;
+
+namespace Keysight.TestingLab.Common.ExtensionMethods
+{
+    /// <summary>
+    /// Helpers that throw ArgumentNullException, naming the parameter only when a name is given.
+    /// </summary>
+    public static class ExceptionBuilder
+    {
+        public static void ArgThrowOnNull(Object argument, string paramName = "")
+        {
+            if (argument == null)
+            {
+                if (!String.IsNullOrEmpty(paramName))
+                {
+                    throw new ArgumentNullException(paramName);
+                }
+                else
+                {
+                    throw new ArgumentNullException();
+                }
+            }
+        }
+
+        /// <summary>
+        /// Despite the name, only null throws; an empty string passes without error.
+        /// </summary>
+        public static void StringArgThrowOnNullOrEmpty(string argument, string paramName = "")
+        {
+            if (argument == null)
+            {
+                if (!String.IsNullOrEmpty(paramName))
+                {
+                    throw new ArgumentNullException(paramName);
+                }
+                else
+                {
+                    throw new ArgumentNullException();
+                }
+            }
+        }
+    }
+}
