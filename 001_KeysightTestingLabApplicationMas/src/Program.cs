@@ -13,7 +13,6 @@ using Keysight.TestingLab.Common.ExtensionMethods;
 using Keysight.TestingLab.API.Services;
 using Keysight.TestingLab.Common.Contexts;
 using Keysight.TestingLab.Common.Enums;
-using Keysight.TestingLab.API.Services.Implementations;
 using Keysight.TestingLab.API.Pipeline;
 
 namespace Keysight.TestingLab.ApplicationMaster.Example
@@ -72,7 +71,7 @@ namespace Keysight.TestingLab.ApplicationMaster.Example
                   {
                       context.extras["a"] = "b";
                       context.Message = "Finished copying artifactes.";
-                      return RunResultEnum.Success;
+                      return RunResultEnum.Passed;
                   }
                   else
                   {
@@ -89,7 +88,7 @@ namespace Keysight.TestingLab.ApplicationMaster.Example
                   log.Info(conf.OS);
                   log.Info(conf.DutType);
                   context.Message = "Successfully deployed image";
-                  return RunResultEnum.Success;
+                  return RunResultEnum.Passed;
               })
               .AppendStep("Run Test", async (context) =>
               {

@@ -27,7 +27,7 @@ namespace Keysight.TestingLab.BuildWorkerService.Example
         public override WSRunResult Run()
         {
             // Runs one assigned task: logs the chosen configuration row, launches pstest.ps1 and
-            // maps its exit code to PASS or FAIL.
+            // maps its exit code to Passed or Failure.
             log.Info("In Run");
             log.Info("HPPBuildWorkerService.Run() Started");
             AMRMStartWSContext amStartWSContext = TestingLabServiceContext.GetService<AMRMStartWSContext>();
@@ -62,7 +62,7 @@ namespace Keysight.TestingLab.BuildWorkerService.Example
             // message.
             if (p.ExitCode == 0)
             {
-                wsr.RunResult = RunResultEnum.PASS;
+                wsr.RunResult = RunResultEnum.Passed;
                 wsr.ExitCode = p.ExitCode;
                 wsr.Message = String.Format("Return Passed.Test script for <{0}> has been executed succesfully", strConfIndex);
                 return wsr;
@@ -70,7 +70,7 @@ namespace Keysight.TestingLab.BuildWorkerService.Example
             else
             {
                 // ExitCode stays unset on this branch; the code is reported only inside Message.
-                wsr.RunResult = RunResultEnum.FAIL;
+                wsr.RunResult = RunResultEnum.Failure;
                 wsr.Message = String.Format("Test script for <{0}> executed failed. The Return exit code is: {1}", strConfIndex, p.ExitCode);
                 return wsr;
 

@@ -9,7 +9,7 @@ namespace Keysight.TestingLab.API.Serializer
     /// <summary>
     /// Lets RestSharp use Json.NET for both request bodies and response parsing.
     /// </summary>
-    public class NewtonsoftJsonSerializer : IJsonSerializer
+    public class NewtonsoftJsonSerializer : ISerializer, IDeserializer
     {
         private JsonSerializer serializer;
 

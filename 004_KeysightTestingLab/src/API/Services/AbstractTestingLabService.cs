@@ -2,8 +2,6 @@ using RestSharp;
 using Keysight.TestingLab.Common.Contexts;
 using Keysight.TestingLab.Common.Entities;
 
-using TestLibrary;
-using TestLibrary.Utility;
 
 using Keysight.TestingLab.API.Results;
 using Keysight.TestingLab.API.Serializer;

@@ -6,8 +6,6 @@ using Keysight.TestingLab.Common.Contexts;
 using System.Diagnostics;
 using Keysight.TestingLab.Common.Entities;
 
-using TestLibrary;
-using TestLibrary.Utility;
 
 using Keysight.TestingLab.API.Results;
 using Keysight.TestingLab.API.Contexts;

@@ -1,6 +1,6 @@
 using System.Collections.Generic;
 using System.Linq;
-using Keysight.TestingLab.API.Context;
+using Keysight.TestingLab.API.Contexts;
 using Keysight.TestingLab.API.Serializer;
 using Keysight.TestingLab.Common.Contexts;
 using Keysight.TestingLab.Common.Entities;

@@ -7,7 +7,7 @@ namespace Keysight.TestingLab.Common.ExtensionMethods
     /// </summary>
     public static class ExceptionBuilder
     {
-        public static void ArgThrowOnNull(Object argument, string paramName = "")
+        public static void ArgThrowOnNull(this Object argument, string paramName = "")
         {
             if (argument == null)
             {
@@ -25,7 +25,7 @@ namespace Keysight.TestingLab.Common.ExtensionMethods
         /// <summary>
         /// Despite the name, only null throws; an empty string passes without error.
         /// </summary>
-        public static void StringArgThrowOnNullOrEmpty(string argument, string paramName = "")
+        public static void StringArgThrowOnNullOrEmpty(this string argument, string paramName = "")
         {
             if (argument == null)
             {

@@ -1,0 +1,6 @@
+namespace Keysight.TestingLab.API.Pipeline
+{
+    public interface ITestingLabTask
+    {
+    }
+}
