@@ -50,6 +50,7 @@ namespace Keysight.TestingLab.API
                     LocalNodeManagerService localNodeManagerService = InitializeLocalNodeManagerService(configuration.LocalNodeManagerPort);
                     TestingLabServiceContext.Instance.AddService<LocalNodeManagerService>(localNodeManagerService);
                     instance.ApplicationMaster = (AbstractTestingLabApplicationMaster)Activator.CreateInstance(type);
+                    TestingLabServiceContext.Instance.AddService<AbstractServiceRunner>(instance);
                     using (instance)
                     {
                         instance.Run();

@@ -58,7 +58,6 @@ namespace Keysight.TestingLab.API.Services
             request.JsonSerializer = NewtonsoftJsonSerializer.Default;
 
             // Unlike the registration calls, this runs even in DebugMode.
-            request.AddBody(new AMNMContext { ApplicationId = string.IsNullOrEmpty(configuration.ApplicationId) ? "" : configuration.ApplicationId, AMListeningPort = configuration.ListeningPort });
             var response = restClient.Execute<NMEnvironmentContext>(request);
 
             var nmEnvironmentContext = response.Data;
