@@ -63,7 +63,7 @@ namespace Microsoft.Owin.Host.HttpListener
                 {
                     return; // the listener was closed
                 }
-                var serving = Task.Run(() => Serve(context));
+                _ = Task.Run(() => Serve(context));
             }
         }
 
