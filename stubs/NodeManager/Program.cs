@@ -41,17 +41,9 @@ namespace Keysight.TestingLab.Stubs.NodeManager
             listener.Prefixes.Add("http://localhost:" + port + "/");
             listener.Start();
             Console.WriteLine("Node manager and resource manager stand-in listening at http://localhost:" + port + "/");
-            while (listener.IsListening)
+            while (true)
             {
-                HttpListenerContext context;
-                try
-                {
-                    context = listener.GetContext();
-                }
-                catch (Exception)
-                {
-                    break; // stopped by /applications/shutdown
-                }
+                HttpListenerContext context = listener.GetContext();
                 Task.Run(() => Serve(context));
             }
         }
@@ -105,7 +97,7 @@ namespace Keysight.TestingLab.Stubs.NodeManager
                         answer = JsonConvert.SerializeObject(new NMEnvironmentContext { WorkingDirectory = Environment.CurrentDirectory, Version = VersionConstants.VersionString });
                         break;
                     case "GET /applications/shutdown":
-                        then = listener.Stop;
+                        then = () => Environment.Exit(0);
                         break;
                     default:
                         context.Response.StatusCode = 404;
