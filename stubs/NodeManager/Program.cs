@@ -24,7 +24,6 @@ namespace Keysight.TestingLab.Stubs.NodeManager
 {
     class Program
     {
-        static readonly HttpListener listener = new HttpListener();
         static readonly Dictionary<string, AMRMStartWSContext> startedWorkers = new Dictionary<string, AMRMStartWSContext>();
         static readonly HashSet<string> checkedOut = new HashSet<string>();
         static string port;
@@ -38,6 +37,7 @@ namespace Keysight.TestingLab.Stubs.NodeManager
             string folder = AppDomain.CurrentDomain.BaseDirectory;
             submission = JsonConvert.DeserializeObject<ClientSubmitContext>(File.ReadAllText(Path.Combine(folder, "submission.json")));
             labs = File.ReadAllText(Path.Combine(folder, "labs.json"));
+            var listener = new HttpListener();
             listener.Prefixes.Add("http://localhost:" + port + "/");
             listener.Start();
             Console.WriteLine("Node manager and resource manager stand-in listening at http://localhost:" + port + "/");
