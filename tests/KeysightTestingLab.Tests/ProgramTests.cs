@@ -155,12 +155,15 @@ namespace Keysight.TestingLab.Tests
         }
 
         /// <summary>
-        /// Reads the registered worker's /api/Progress until its server stops.
+        /// Reads the registered worker's /api/Progress until its server stops. The worker registers
+        /// before its service starts, and the progress it answers until then is an error, so errors
+        /// before the first answer are read past for up to five seconds.
         /// </summary>
         private static List<ProgressReportContext> ReadProgress(StandIn standIn)
         {
             string url = "http://localhost:" + standIn.Body<WSNMRegisterContext>("POST /applications/registerWorkerService").ListeningPort + "/api/Progress";
             var progress = new List<ProgressReportContext>();
+            int errors = 0;
             using (var http = new HttpClient())
             {
                 while (true)
@@ -171,7 +174,8 @@ namespace Keysight.TestingLab.Tests
                     }
                     catch (AggregateException)
                     {
-                        return progress;
+                        if (progress.Count > 0 || ++errors == 25)
+                            return progress;
                     }
                     Thread.Sleep(200);
                 }
