@@ -182,7 +182,7 @@ namespace Keysight.TestingLab.Tests
             }
         }
 
-        private static T Poll<T>(Func<T> read, Func<T, bool> done)
+        internal static T Poll<T>(Func<T> read, Func<T, bool> done)
         {
             for (int i = 0; i < 100; i++)
             {

@@ -2,7 +2,6 @@ using System.Collections.Generic;
 using System.Linq;
 using System.Net.Http;
 using System.Text;
-using System.Threading;
 using System.Threading.Tasks;
 using Keysight.TestingLab.API;
 using Keysight.TestingLab.API.Contexts;
@@ -156,8 +155,7 @@ namespace Keysight.TestingLab.Tests
             ConfigurationContext configuration = TestingLabServiceContext.Instance.GetService<ConfigurationContext>();
             var server = new InternalRestServer(configuration);
             server.Start();
-            for (int i = 0; i < 100 && configuration.ListeningPort == null; i++)
-                Thread.Sleep(100);
+            ProgramTests.Poll(() => configuration.ListeningPort, port => port != null);
             Assert.True(server.IsRunning);
             return server;
         }
