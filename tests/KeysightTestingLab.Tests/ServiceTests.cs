@@ -1,7 +1,10 @@
 using System.Collections.Generic;
 using System.Linq;
+using System.Net;
 using System.Net.Http;
+using System.Net.Sockets;
 using System.Text;
+using System.Threading;
 using System.Threading.Tasks;
 using Keysight.TestingLab.API;
 using Keysight.TestingLab.API.Contexts;
@@ -89,6 +92,33 @@ namespace Keysight.TestingLab.Tests
                     server.Stop();
                 }
             }
+        }
+
+        [Fact]
+        public void InternalRestServerStartsAgainAfterAStopAndStaysDownWhenNoPortIsFree()
+        {
+            TestingLabServiceContext context = TestingLabServiceContext.Instance;
+            context.Clear();
+            context.AddService(new ConfigurationContext());
+            InternalRestServer server = StartServer();
+            server.Stop();
+            ProgramTests.Poll(() => server.IsRunning, running => !running);
+            server.Start();
+            ProgramTests.Poll(() => server.IsRunning, running => running);
+            using (var http = new HttpClient())
+                Assert.True(http.GetAsync("http://localhost:" + server.Port + "/api/AMOperation").Result.IsSuccessStatusCode);
+            server.Stop();
+
+            // Every port of the range is taken: the start fails after its tries, and this process
+            // goes on.
+            var taken = new TcpListener(IPAddress.Loopback, 0);
+            taken.Start();
+            int port = ((IPEndPoint)taken.LocalEndpoint).Port;
+            var refused = new InternalRestServer(new ConfigurationContext { StartPort = port, EndPort = port + 1 });
+            refused.Start();
+            Thread.Sleep(6000);
+            Assert.False(refused.IsRunning);
+            taken.Stop();
         }
 
         [Fact]

@@ -49,9 +49,10 @@ namespace Keysight.TestingLab.API.ExtensionMethods
         }
 
         /// <summary>
-        /// This is async void, so callers cannot await it or catch its final failure.
+        /// The returned task holds the final failure, so a failure that no caller awaits does not
+        /// end the process.
         /// </summary>
-        internal static async void RunAsyncWithRetry(this Action action, TimeSpan timeSpan, int retryCount)
+        internal static async Task RunAsyncWithRetry(this Action action, TimeSpan timeSpan, int retryCount)
         {
 
             Task t = Task.Run(() =>

@@ -44,7 +44,8 @@ namespace Keysight.TestingLab.API.RestServer
             {
                 return;
             }
-
+            // A Stop of an earlier run left the event set; the new run waits for the next Stop.
+            mre.Reset();
 
             // A non-zero Port must be free up front and fails synchronously; zero means pick one
             // from the configured range.
