@@ -106,6 +106,11 @@ namespace Keysight.TestingLab.Tests
             Assert.Equal("45%", reporter.GetPercentage());
             reporter.SetMax(200);
             Assert.Equal("23%", reporter.GetPercentage());
+            reporter.SetMin(10);
+            reporter.SetMax(110);
+            reporter.UpdateProgress(10);
+            Assert.Equal("0%", reporter.GetPercentage());
+            reporter.SetMin(0);
             reporter.SetMax(0);
             Assert.Throws<DivideByZeroException>(() => reporter.GetPercentage());
         }

@@ -18,8 +18,8 @@ namespace Keysight.TestingLab.API.Services
         public string GetPercentage()
         {
             // "{0:0%}" scales by 100 and rounds to whole: value 45 with min 0 and max 100 gives
-            // "45%".
-            double percentage = (value) / (max - min);
+            // "45%", and value 10 with min 10 and max 110 gives "0%".
+            double percentage = (value - min) / (max - min);
             // Double division by zero yields infinity or NaN instead of throwing, so the zero span
             // is rejected explicitly.
             if (max - min == 0)
