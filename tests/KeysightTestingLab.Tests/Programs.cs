@@ -4,6 +4,10 @@ using System.Diagnostics;
 using System.IO;
 using System.Net;
 using System.Net.Sockets;
+using System.Text;
+using System.Threading.Tasks;
+using Keysight.TestingLab.API;
+using Keysight.TestingLab.API.Services;
 using Newtonsoft.Json;
 using Xunit;
 
@@ -94,7 +98,7 @@ namespace Keysight.TestingLab.Tests
 
         public void Dispose() => Program.Dispose();
 
-        private static int FreePort()
+        internal static int FreePort()
         {
             var listener = new TcpListener(IPAddress.Loopback, 0);
             listener.Start();
@@ -102,5 +106,36 @@ namespace Keysight.TestingLab.Tests
             listener.Stop();
             return port;
         }
+    }
+
+    /// <summary>
+    /// A resource manager on a free port that answers every request with one status and body.
+    /// </summary>
+    sealed class FixedAnswer : IDisposable
+    {
+        private readonly HttpListener listener = new HttpListener();
+        public readonly ResourceManagerService ResourceManager;
+
+        public FixedAnswer(int status, string body)
+        {
+            string url = "http://localhost:" + StandIn.FreePort() + "/";
+            listener.Prefixes.Add(url);
+            listener.Start();
+            Task.Run(() =>
+            {
+                while (true)
+                {
+                    HttpListenerContext context = listener.GetContext();
+                    byte[] bytes = Encoding.UTF8.GetBytes(body);
+                    context.Response.StatusCode = status;
+                    context.Response.ContentType = "application/json";
+                    context.Response.OutputStream.Write(bytes, 0, bytes.Length);
+                    context.Response.Close();
+                }
+            });
+            ResourceManager = new ResourceManagerService(TestingLabServiceContext.Instance, RestClientBuilder.Build(url));
+        }
+
+        public void Dispose() => listener.Close();
     }
 }

@@ -14,6 +14,7 @@ using Keysight.TestingLab.API.Services.Events;
 using Keysight.TestingLab.Common.Constants;
 using Keysight.TestingLab.Common.Contexts;
 using Keysight.TestingLab.Common.Entities;
+using Keysight.TestingLab.Common.Enums;
 using Keysight.TestingLab.Common.ExtensionMethods;
 using Newtonsoft.Json;
 using Xunit;
@@ -91,6 +92,28 @@ namespace Keysight.TestingLab.Tests
                 {
                     server.Stop();
                 }
+            }
+        }
+
+        [Fact]
+        public void ResourceManagerCallsEndWhenItAnswersALabWithoutResourcesOrRefuses()
+        {
+            TestingLabServiceContext context = TestingLabServiceContext.Instance;
+            context.Clear();
+            context.AddService(new ConfigurationContext { ApplicationId = "app-1" });
+            context.AddService<IEventCenter>(new EventCenter());
+            using (var labs = new FixedAnswer(200, "[{\"name\":\"New Lab\"}]"))
+            {
+                Assert.Empty(labs.ResourceManager.GetResourcesTree());
+                Assert.Empty(labs.ResourceManager.GetResources());
+            }
+            using (var refusing = new FixedAnswer(503, "{\"message\":\"refused\"}"))
+            {
+                var device = new Resource { Uuid = "res-1" };
+                Assert.False(Within(refusing.ResourceManager.CheckoutAsync(device)).Acquired);
+                Assert.False(Within(refusing.ResourceManager.CheckoutAnyAsync(new List<Resource> { device })).Acquired);
+                Assert.Equal(RunResultEnum.Error, Within(refusing.ResourceManager.StartWSAsync(new AMRMStartWSContext(), new TestTaskContext())).RunResult.RunResult);
+                Assert.False(refusing.ResourceManager.Checkin(device));
             }
         }
 

@@ -12,6 +12,7 @@ using Keysight.TestingLab.API.Services.Events;
 using System.Threading.Tasks;
 using System.Threading;
 using Keysight.TestingLab.Common.ExtensionMethods;
+using Newtonsoft.Json;
 
 namespace Keysight.TestingLab.API.Services
 {
@@ -31,10 +32,10 @@ namespace Keysight.TestingLab.API.Services
         }
 
         /// <summary>
-        /// The HTTP reply is not read. The outcome comes through the callback event whose key
-        /// StartWSAsync put into context.Uuid.
+        /// Returns whether the request went through. Its outcome comes through the callback event
+        /// whose key StartWSAsync put into context.Uuid.
         /// </summary>
-        private void StartWS(AMRMStartWSContext context)
+        private bool StartWS(AMRMStartWSContext context)
         {
             var req = new RestRequest("/applications/startWS", Method.POST)
             {
@@ -45,6 +46,7 @@ namespace Keysight.TestingLab.API.Services
             req.AddBody(context);
 
             var response = restClient.Execute<CheckoutResource>(req);
+            return response.IsSuccessful;
         }
 
         public ResourceManagerService(TestingLabServiceContext testingLabServiceContext, RestClient restClient) : base(testingLabServiceContext)
@@ -64,14 +66,13 @@ namespace Keysight.TestingLab.API.Services
 
             req.AddBody(serializedContext);
 
-            restClient.Execute(req);
-
-            return true;
+            return restClient.Execute(req).IsSuccessful;
         }
         
         /// <summary>
         /// Sends the checkout and blocks on the HTTP call. The value returned is the immediate
-        /// reply body. The checkout result itself arrives later through the registered event.
+        /// reply body, or null when the request failed or was refused. The checkout result itself
+        /// arrives later through the registered event.
         /// </summary>
         public CheckoutResource RequestResourceInternal(CheckoutResource requestResource)
         {
@@ -85,7 +86,7 @@ namespace Keysight.TestingLab.API.Services
             log.Info("RequestResourceInternal Started");
             var response = restClient.Execute<CheckoutResource>(req);
             log.Info("RequestResourceInternal Finished");
-            return response.Data;
+            return response.IsSuccessful ? response.Data : null;
         }
 
         /// <summary>
@@ -107,7 +108,10 @@ namespace Keysight.TestingLab.API.Services
             // The server echoes this Uuid in its callback, which routes the reply to
             // checkoutEvent.
             request.Uuid = uuid;
-            this.RequestResourceInternal(request);
+            // A failed or refused request brings no callback, so it completes the event as not
+            // acquired.
+            if (this.RequestResourceInternal(request) == null)
+                eventCenter.MessageReceived(new EventMessageContext { Uuid = uuid, Context = JsonConvert.SerializeObject(new CheckoutResponse { Uuid = uuid, Acquired = false }) });
 
             // Completes only when EventCenter receives a message with this Uuid.
             return await checkoutEvent.GetTask();
@@ -120,9 +124,7 @@ namespace Keysight.TestingLab.API.Services
             context.ResourceUuid = resource.Uuid;
             context.ApplicationId = configuration.ApplicationId;
 
-            CheckinResourceInternal(context);
-
-            return true;
+            return CheckinResourceInternal(context);
         }
 
         /// <summary>
@@ -177,7 +179,8 @@ namespace Keysight.TestingLab.API.Services
 
             var request = CheckoutResourceBuilder(CheckoutTypeEnum.ANY, duts.ToArray());
             request.Uuid = uuid;
-            this.RequestResourceInternal(request);
+            if (this.RequestResourceInternal(request) == null)
+                eventCenter.MessageReceived(new EventMessageContext { Uuid = uuid, Context = JsonConvert.SerializeObject(new CheckoutResponse { Uuid = uuid, Acquired = false }) });
 
             return await checkoutEvent.GetTask();
         }
@@ -234,7 +237,7 @@ namespace Keysight.TestingLab.API.Services
                 });
             });
 
-            return labs.SelectMany((lab) => lab.ResourceList);
+            return labs.Where((lab) => lab.ResourceList != null).SelectMany((lab) => lab.ResourceList);
         }
 
         /// <summary>
@@ -253,7 +256,10 @@ namespace Keysight.TestingLab.API.Services
             aMRMStartWSContext.Uuid = uuid;
 
             log.Info("Starting Worker Server Async");
-            StartWS(aMRMStartWSContext);
+            // A failed request brings no callback, so it completes the event with the default
+            // run result, Error.
+            if (!StartWS(aMRMStartWSContext))
+                eventCenter.MessageReceived(new EventMessageContext { Uuid = uuid, Context = JsonConvert.SerializeObject(new StartWSResponseContext { Uuid = uuid, RunResult = new WSRunResult() }) });
             log.Info("Finished sending StartWSContext for uuid: " + uuid);
 
             return await startWSEvent.GetTask();
