@@ -156,6 +156,7 @@ namespace Keysight.TestingLab.API
             {
                 log.Error(e.Message);
                 log.Error(e.StackTrace);
+                throw;
             }
             finally
             {

@@ -199,6 +199,8 @@ namespace Keysight.TestingLab.API.Services
             request.JsonSerializer = NewtonsoftJsonSerializer.Default;
             request.AddBody(report);
             var response = restClient.Execute(request);
+            if (!response.IsSuccessful)
+                throw new InvalidOperationException("Failed to publish the test job run result: " + (response.ErrorMessage ?? response.StatusCode.ToString()), response.ErrorException);
         }
     }
 }

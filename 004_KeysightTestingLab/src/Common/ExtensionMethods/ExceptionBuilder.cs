@@ -22,12 +22,9 @@ namespace Keysight.TestingLab.Common.ExtensionMethods
             }
         }
 
-        /// <summary>
-        /// Despite the name, only null throws; an empty string passes without error.
-        /// </summary>
         public static void StringArgThrowOnNullOrEmpty(this string argument, string paramName = "")
         {
-            if (argument == null)
+            if (String.IsNullOrEmpty(argument))
             {
                 if (!String.IsNullOrEmpty(paramName))
                 {
