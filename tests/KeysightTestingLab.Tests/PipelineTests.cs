@@ -34,7 +34,7 @@ namespace Keysight.TestingLab.Tests
         }
 
         [Fact]
-        public void SyncAndAsyncStepsRunForEachSelectedItem()
+        public void SyncAndAsyncStepsRunForEachSelectedItemAndUnselectedOnesAreNotApplicable()
         {
             TestJobRunResult result = Run(pipeline => pipeline
                 .AppendStep("Sync", context => RunResultEnum.Passed)
@@ -46,8 +46,11 @@ namespace Keysight.TestingLab.Tests
                 }), true, false, true);
 
             Assert.Equal(new[] { "Sync", "Async" }, result.TestSteps);
-            Assert.Equal(new[] { "item-0", "item-2" }, result.TaskRunResultList.Select(t => t.SelectedConfigurationMatrixItemUuid).OrderBy(u => u));
-            Assert.All(result.TaskRunResultList, task =>
+            Dictionary<string, TestTaskRunResult> tasks = result.TaskRunResultList.ToDictionary(t => t.SelectedConfigurationMatrixItemUuid);
+            Assert.Equal(new[] { "item-0", "item-1", "item-2" }, tasks.Keys.OrderBy(u => u));
+            Assert.Equal(RunResultEnum.NotApplicable, tasks["item-1"].RunResult);
+            Assert.All(tasks["item-1"].BlockResultList, block => Assert.Equal(RunStateEnum.NotRun, block.RunState));
+            Assert.All(new[] { tasks["item-0"], tasks["item-2"] }, task =>
             {
                 Assert.Equal(RunStateEnum.Finished, task.RunState);
                 Assert.Equal(RunResultEnum.Warning, task.RunResult);

@@ -34,12 +34,16 @@ namespace Keysight.TestingLab.Tests
                 Assert.All(checkedIn, c => Assert.Contains("p600", c.ResourceUuid));
                 Assert.Equal("HPP Nightly", report.TestPlanName);
                 var tasks = report.ReportTestJobRunResult.TestTaskRunResults.ToDictionary(t => string.Join(" ", t.ReportTestConfigurations.Select(c => c.ConfKey + "=" + c.ConfValue)));
-                Assert.Equal(new[] { "OS=Linux DutType=P600", "OS=Windows DutType=P600" }, tasks.Keys.OrderBy(k => k));
-                foreach (ReportTestTaskRunResult task in tasks.Values)
+                Assert.Equal(new[] { "OS=Linux DutType=P600", "OS=Linux DutType=P700", "OS=Windows DutType=P600", "OS=Windows DutType=P700" }, tasks.Keys.OrderBy(k => k));
+                foreach (ReportTestTaskRunResult task in new[] { tasks["OS=Linux DutType=P600"], tasks["OS=Windows DutType=P600"] })
                 {
+                    Assert.Equal(RunResultEnum.Passed, task.RunResult);
                     Assert.Equal(new[] { "Copy Artifacts", "Deploy Image", "Run Test" }, task.ReportBlockRunResultList.Select(b => b.Name));
                     Assert.All(task.ReportBlockRunResultList, b => Assert.Equal(RunResultEnum.Passed, b.RunResult));
                 }
+                // The unselected items.
+                Assert.Equal(RunResultEnum.NotApplicable, tasks["OS=Linux DutType=P700"].RunResult);
+                Assert.Equal(RunResultEnum.NotApplicable, tasks["OS=Windows DutType=P700"].RunResult);
                 Assert.Equal("Return Passed.Test script for <" + FirstItemRow + "> has been executed succesfully", tasks["OS=Windows DutType=P600"].ReportBlockRunResultList[2].Message);
             }
         }
@@ -55,8 +59,10 @@ namespace Keysight.TestingLab.Tests
                 Assert.Equal("Hello", JObject.Parse(http.GetStringAsync(url + "AMOperation").Result)["name"]);
 
                 // "Run Test" waits ten seconds before it asks for resources.
-                JArray tasks = Poll(() => (JArray)JObject.Parse(http.GetStringAsync(url + "Pipeline").Result)["taskRunResultList"], t => t.Count == 2 && t.All(task => (string)task["context"]["currentStep"] == "Run Test"));
-                Assert.All(tasks, task => Assert.Equal(RunStateEnum.Running, task["runState"].ToObject<RunStateEnum>()));
+                // The selected items; the two unselected ones are not applicable.
+                Func<JToken, bool> selected = task => task["runResult"].ToObject<RunResultEnum>() != RunResultEnum.NotApplicable;
+                JArray tasks = Poll(() => (JArray)JObject.Parse(http.GetStringAsync(url + "Pipeline").Result)["taskRunResultList"], t => t.Count == 4 && t.Where(selected).Count(task => (string)task["context"]["currentStep"] == "Run Test") == 2);
+                Assert.All(tasks.Where(selected), task => Assert.Equal(RunStateEnum.Running, task["runState"].ToObject<RunStateEnum>()));
                 Assert.True(http.GetAsync(url + "Progress").Result.IsSuccessStatusCode);
 
                 Assert.True(http.PutAsync(url + "AMOperation", new StringContent("")).Result.IsSuccessStatusCode);
@@ -78,11 +84,9 @@ namespace Keysight.TestingLab.Tests
                     Report report = standIn.Body<Report>("POST /applications/publishTestJobRunResult");
                     Assert.True(am.Process.WaitForExit(30000));
 
-                    Assert.All(report.ReportTestJobRunResult.TestTaskRunResults, task =>
-                    {
-                        Assert.Equal(RunResultEnum.Error, task.RunResult);
-                        Assert.Equal(new[] { RunResultEnum.Passed, RunResultEnum.Passed, RunResultEnum.Error }, task.ReportBlockRunResultList.Select(b => b.RunResult).ToArray());
-                    });
+                    List<ReportTestTaskRunResult> tasks = report.ReportTestJobRunResult.TestTaskRunResults;
+                    Assert.Equal(new[] { RunResultEnum.Error, RunResultEnum.Error, RunResultEnum.NotApplicable, RunResultEnum.NotApplicable }, tasks.Select(t => t.RunResult).OrderBy(r => r).ToArray());
+                    Assert.All(tasks.Where(t => t.RunResult == RunResultEnum.Error), task => Assert.Equal(new[] { RunResultEnum.Passed, RunResultEnum.Passed, RunResultEnum.Error }, task.ReportBlockRunResultList.Select(b => b.RunResult).ToArray()));
                     Assert.Contains("Failed to checkout resource", RunningProgram.Log(RunningProgram.ApplicationMaster));
                 }
             }

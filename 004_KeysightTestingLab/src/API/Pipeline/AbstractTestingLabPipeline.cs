@@ -16,8 +16,9 @@ using System.Reflection;
 namespace Keysight.TestingLab.API.Pipeline
 {
     /// <summary>
-    /// Runs every selected configuration matrix item through a chain of named steps, built as TPL
-    /// Dataflow blocks: a head, one buffer and transform per step, then a tail. Build it with
+    /// Runs every configuration matrix item through a chain of named steps, built as TPL
+    /// Dataflow blocks: a head, one buffer and transform per step, then a tail. The steps run for
+    /// the selected items; an unselected one is reported not applicable. Build it with
     /// AppendStep, then Complete, then Start, then WaitAsync.
     /// </summary>
     public abstract class AbstractTestingLabPipeline : ITestingLabPipeline
@@ -253,9 +254,9 @@ namespace Keysight.TestingLab.API.Pipeline
             testJobRunResult.StartTime= DateTimeOffset.Now.ToUnixTimeMilliseconds();
             foreach (var item in testJob.TestPlan.SelectedConfigurationMatrixItems)
             {
-                // The head is unbounded, so Post accepts every item until Complete.
-                if (item.IsSelected)
-                    headblock.Post(item);
+                // The head is unbounded, so Post accepts every item until Complete; the head marks
+                // an unselected one not applicable.
+                headblock.Post(item);
             }
 
 
