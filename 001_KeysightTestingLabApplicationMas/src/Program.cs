@@ -120,39 +120,43 @@ namespace Keysight.TestingLab.ApplicationMaster.Example
                       // taken.
                       if (!checkoutResponse.Acquired)
                           throw new CheckoutResourceException("Failed to checkout resource");
-                      // The checked-out device is looked up in the list fetched before checkout;
-                      // First throws if its Uuid is not in that list.
-                      Resource assignedResource = flatResources.Where(r => r.Uuid == checkoutResponse.ResourceUuid).First();
-                      log.Info("assignedResource:" + assignedResource.Name);
-                      Thread.Sleep(1000);
+                      try
+                      {
+                          // The checked-out device is looked up in the list fetched before checkout;
+                          // First throws if its Uuid is not in that list.
+                          Resource assignedResource = flatResources.Where(r => r.Uuid == checkoutResponse.ResourceUuid).First();
+                          log.Info("assignedResource:" + assignedResource.Name);
+                          Thread.Sleep(1000);
 
-                      // The ConfValues fields are copied into a string dictionary because the
-                      // worker service context takes string extras.
-                      ConfValues cv = (ConfValues)context.extras["values"];
-                      Dictionary<string, string> newDict = new Dictionary<string, string>();
-                      newDict["OS"] = cv.OS;
-                      newDict["DutType"] = cv.DutType;
-
-
-                      AMRMStartWSContext amrmStartWSContext = GenerateStartWS(context.SelectedConfigurationMatrixItem, csc, assignedResource, newDict);
-
-                      log.Info("StartWS Async");
-                      var wsReponse = await resourceManagerService.StartWSAsync(amrmStartWSContext, context);
-                      context.Message = wsReponse.RunResult.Message;
-                      log.Info("StartWS Async Finished");
-                      log.Info("Run result:" + wsReponse.RunResult.ExitCode);
-                      log.Info("Run result:" + wsReponse.RunResult.RunResult);
-                      log.Info("Run result:" + wsReponse.RunResult.Message);
+                          // The ConfValues fields are copied into a string dictionary because the
+                          // worker service context takes string extras.
+                          ConfValues cv = (ConfValues)context.extras["values"];
+                          Dictionary<string, string> newDict = new Dictionary<string, string>();
+                          newDict["OS"] = cv.OS;
+                          newDict["DutType"] = cv.DutType;
 
 
-                      // The device is checked in only after the worker service returns; an
-                      // exception thrown after checkout skips this line and the device stays
-                      // checked out.
-                      resourceManagerService.Checkin(assignedResource);
-                      
-                      // The step result is the worker run's own result, so a failing build fails
-                      // this step.
-                      return wsReponse.RunResult.RunResult;
+                          AMRMStartWSContext amrmStartWSContext = GenerateStartWS(context.SelectedConfigurationMatrixItem, csc, assignedResource, newDict);
+
+                          log.Info("StartWS Async");
+                          var wsReponse = await resourceManagerService.StartWSAsync(amrmStartWSContext, context);
+                          context.Message = wsReponse.RunResult.Message;
+                          log.Info("StartWS Async Finished");
+                          log.Info("Run result:" + wsReponse.RunResult.ExitCode);
+                          log.Info("Run result:" + wsReponse.RunResult.RunResult);
+                          log.Info("Run result:" + wsReponse.RunResult.Message);
+
+
+                          // The step result is the worker run's own result, so a failing build fails
+                          // this step.
+                          return wsReponse.RunResult.RunResult;
+                      }
+                      finally
+                      {
+                          // The device is checked in however the step ends, by the uuid that the
+                          // checkout granted.
+                          resourceManagerService.Checkin(new Resource { Uuid = checkoutResponse.ResourceUuid });
+                      }
                   }
                   else
                   {
