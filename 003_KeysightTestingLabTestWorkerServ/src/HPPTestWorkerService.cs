@@ -19,7 +19,7 @@ namespace Keysight.TestingLab.TestWorkerService.Example
                 // Ten steps of two seconds block this thread for about 20 seconds in all.
                 Thread.Sleep(2000);
                 // Update progress on the server in percent
-                UpdateProgress(i*10);
+                UpdateProgress((i + 1) * 10);
             }
 
             WSRunResult wsr = new WSRunResult();

@@ -127,7 +127,7 @@ namespace Keysight.TestingLab.Tests
 
                 List<int> values = progress.Select(p => int.Parse(p.Value)).ToList();
                 Assert.Equal(values.OrderBy(v => v), values);
-                Assert.InRange(values.Last(), 80, 90);
+                Assert.InRange(values.Last(), 90, 100);
                 Assert.Contains(progress, p => p.RunningStatus == RunningStatusEnum.RUNNING);
                 Assert.Equal("ws-by-hand", finished.UuidOfWorkerService);
                 Assert.Equal(-1, finished.RunResult.ExitCode);
