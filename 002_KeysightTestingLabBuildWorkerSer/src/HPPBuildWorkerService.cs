@@ -54,7 +54,7 @@ namespace Keysight.TestingLab.BuildWorkerService.Example
             ProcessStartInfo psi = new ProcessStartInfo();
             psi.FileName = "powershell.exe";
             psi.Arguments = String.Format("-executionpolicy unrestricted \"{0}\" -WorkerServiceUrl {1} -UpdateProgressUrl {2}", @".\pstest.ps1", "http://localhost:" + cc.ListeningPort, "/api/Progress");
-            Process p = System.Diagnostics.Process.Start(psi);
+            using Process p = System.Diagnostics.Process.Start(psi);
             // Blocks with no timeout; the task ends only when the script exits.
             p.WaitForExit();
             WSRunResult wsr = new WSRunResult();
@@ -69,8 +69,8 @@ namespace Keysight.TestingLab.BuildWorkerService.Example
             }
             else
             {
-                // ExitCode stays unset on this branch; the code is reported only inside Message.
                 wsr.RunResult = RunResultEnum.Failure;
+                wsr.ExitCode = p.ExitCode;
                 wsr.Message = String.Format("Test script for <{0}> executed failed. The Return exit code is: {1}", strConfIndex, p.ExitCode);
                 return wsr;
 
