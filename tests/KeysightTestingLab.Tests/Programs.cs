@@ -21,9 +21,9 @@ namespace Keysight.TestingLab.Tests
     /// </summary>
     sealed class RunningProgram : IDisposable
     {
-        public const string ApplicationMaster = "001_KeysightTestingLabApplicationMas/bin/Debug/net48/KeysightTestingLabApplicationMaster.exe";
-        public const string BuildWorker = "002_KeysightTestingLabBuildWorkerSer/bin/Debug/net48/KeysightTestingLabBuildWorkerService.exe";
-        public const string TestWorker = "003_KeysightTestingLabTestWorkerServ/bin/Debug/net48/KeysightTestingLabTestWorkerService.exe";
+        public const string ApplicationMaster = "KeysightTestingLabApplicationMaster/bin/Debug/net48/KeysightTestingLabApplicationMaster.exe";
+        public const string BuildWorker = "KeysightTestingLabBuildWorkerService/bin/Debug/net48/KeysightTestingLabBuildWorkerService.exe";
+        public const string TestWorker = "KeysightTestingLabTestWorkerService/bin/Debug/net48/KeysightTestingLabTestWorkerService.exe";
         public static readonly string Root = FindRoot();
 
         private readonly BlockingCollection<string> lines = new BlockingCollection<string>();
