@@ -1,6 +1,6 @@
 using Keysight.TestingLab.Common.Entities;
 using System.Web.Http.Cors;
-using Keysight.TestingLab.API.Sever.RestControllers;
+using Keysight.TestingLab.API.Server.RestControllers;
 
 namespace Keysight.TestingLab.API.RestControllers
 {

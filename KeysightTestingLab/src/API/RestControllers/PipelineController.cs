@@ -2,7 +2,7 @@ using Keysight.TestingLab.API.Pipeline;
 using Keysight.TestingLab.Common.Entities;
 using Keysight.TestingLab.API.Results;
 using System.Web.Http.Cors;
-using Keysight.TestingLab.API.Sever.RestControllers;
+using Keysight.TestingLab.API.Server.RestControllers;
 
 namespace Keysight.TestingLab.API.RestControllers
 {

@@ -8,7 +8,7 @@ using Keysight.TestingLab.API.Logger;
 using Keysight.TestingLab.API.Services.Events;
 using Keysight.TestingLab.Common.Contexts;
 
-namespace Keysight.TestingLab.API.Sever.RestControllers
+namespace Keysight.TestingLab.API.Server.RestControllers
 {
     [EnableCors(origins: "*", headers: "*", methods: "*")]
     public class EventCenterController : AbstractRestController

@@ -1,7 +1,7 @@
 using Keysight.TestingLab.API.Pipeline;
 using System.Web.Http;
 
-namespace Keysight.TestingLab.API.Sever.RestControllers
+namespace Keysight.TestingLab.API.Server.RestControllers
 {
     public abstract class AbstractRestController : ApiController
     {

@@ -3,7 +3,7 @@ using System.Web.Http.Cors;
 using Keysight.TestingLab.Common.Contexts;
 using Keysight.TestingLab.API.Services;
 
-namespace Keysight.TestingLab.API.Sever.RestControllers
+namespace Keysight.TestingLab.API.Server.RestControllers
 {
     /// <summary>
     /// CORS is open to any origin, header and method, so any browser page can read or post progress

@@ -1,7 +1,7 @@
 using Owin;
 using System.Web.Http;
 
-namespace Keysight.TestingLab.API.Sever
+namespace Keysight.TestingLab.API.Server
 {
     public class ApplicationMasterStartup
     {
