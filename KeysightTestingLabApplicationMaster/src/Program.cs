@@ -139,17 +139,17 @@ namespace Keysight.TestingLab.ApplicationMaster.Example
                           AMRMStartWSContext amrmStartWSContext = GenerateStartWS(context.SelectedConfigurationMatrixItem, csc, assignedResource, newDict);
 
                           log.Info("StartWS Async");
-                          var wsReponse = await resourceManagerService.StartWSAsync(amrmStartWSContext, context);
-                          context.Message = wsReponse.RunResult.Message;
+                          var wsResponse = await resourceManagerService.StartWSAsync(amrmStartWSContext, context);
+                          context.Message = wsResponse.RunResult.Message;
                           log.Info("StartWS Async Finished");
-                          log.Info("Run result:" + wsReponse.RunResult.ExitCode);
-                          log.Info("Run result:" + wsReponse.RunResult.RunResult);
-                          log.Info("Run result:" + wsReponse.RunResult.Message);
+                          log.Info("Run result:" + wsResponse.RunResult.ExitCode);
+                          log.Info("Run result:" + wsResponse.RunResult.RunResult);
+                          log.Info("Run result:" + wsResponse.RunResult.Message);
 
 
                           // The step result is the worker run's own result, so a failing build fails
                           // this step.
-                          return wsReponse.RunResult.RunResult;
+                          return wsResponse.RunResult.RunResult;
                       }
                       finally
                       {

@@ -34,8 +34,8 @@ namespace Keysight.TestingLab.BuildWorkerService.Example
 
             log.Info("Configuration Item in Assigned Test Task: ");
             // The returned row text is reused in both result messages, so it is built once here.
-            string strConfIndex = PrintTestPlanSelectedConfigurationMatrixItem(amStartWSContext.Csc.TestPlan, amStartWSContext.SelectedConfigurationMatrixIndex);
-            log.Info(strConfIndex);
+            string configurationRow = PrintTestPlanSelectedConfigurationMatrixItem(amStartWSContext.Csc.TestPlan, amStartWSContext.SelectedConfigurationMatrixIndex);
+            log.Info(configurationRow);
 
             // Progress starts at zero before the script runs; later progress comes from the script
             // through the progress path passed below.
@@ -64,14 +64,14 @@ namespace Keysight.TestingLab.BuildWorkerService.Example
             {
                 wsr.RunResult = RunResultEnum.Passed;
                 wsr.ExitCode = p.ExitCode;
-                wsr.Message = String.Format("Return Passed.Test script for <{0}> has been executed succesfully", strConfIndex);
+                wsr.Message = String.Format("Return Passed.Test script for <{0}> has been executed succesfully", configurationRow);
                 return wsr;
             }
             else
             {
                 wsr.RunResult = RunResultEnum.Failure;
                 wsr.ExitCode = p.ExitCode;
-                wsr.Message = String.Format("Test script for <{0}> executed failed. The Return exit code is: {1}", strConfIndex, p.ExitCode);
+                wsr.Message = String.Format("Test script for <{0}> executed failed. The Return exit code is: {1}", configurationRow, p.ExitCode);
                 return wsr;
 
             }

@@ -108,11 +108,11 @@ namespace Keysight.TestingLab.API
                 log.Error(e.Message);
                 log.Error(e.StackTrace);
                 RunningStatus = RunningStatusEnum.STOPPED;
-                WSRunResult wSRunResult = new WSRunResult();
-                wSRunResult.ExitCode = -1;
-                wSRunResult.RunResult = RunResultEnum.Error;
-                wSRunResult.Message = string.Format("Exception:" + Environment.NewLine + "Message:{0}" + Environment.NewLine + "Stacktrace:{1}", e.Message, e.StackTrace);
-                RunResult = wSRunResult;
+                WSRunResult wsRunResult = new WSRunResult();
+                wsRunResult.ExitCode = -1;
+                wsRunResult.RunResult = RunResultEnum.Error;
+                wsRunResult.Message = string.Format("Exception:" + Environment.NewLine + "Message:{0}" + Environment.NewLine + "Stacktrace:{1}", e.Message, e.StackTrace);
+                RunResult = wsRunResult;
             }
             finally
             {

@@ -98,7 +98,7 @@ namespace Keysight.TestingLab.API.Pipeline
         #region Public Method
         /// <summary>
         /// To get test blocks which are filled using AppendStep(string name, Func.
-        /// step = bolck
+        /// step = block
         /// </summary>
         /// <returns>Blocks which are filled using AppendStep.</returns>
         public List<string> GetSteps()

@@ -13,10 +13,7 @@ namespace Keysight.TestingLab.API.Pipeline
         List<string> GetSteps();
         ITestingLabPipeline AppendStep(string name, Func<TestTaskContext, RunResultEnum> func);
         ITestingLabPipeline AppendStep(string name, Func<TestTaskContext, Task<RunResultEnum>> func);
-        /// <summary>
-        /// The parameter is a TestJob despite its name.
-        /// </summary>
-        void Start(TestJob testPlan);
+        void Start(TestJob testJob);
         void Finished();
         TestJobRunResult RunResult { get; }
 

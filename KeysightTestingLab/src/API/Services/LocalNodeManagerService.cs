@@ -144,13 +144,13 @@ namespace Keysight.TestingLab.API.Services
             // configurations and block results.
             reportTestJobRunResult.TestTaskRunResults = testJobRunResult.TaskRunResultList.Select(r =>
             {
-                ReportTestTaskRunResult reportTestTaskRunResut = new ReportTestTaskRunResult();
-                reportTestTaskRunResut.StartTime = r.StartTime;
-                reportTestTaskRunResut.EndTime = r.EndTime;
-                reportTestTaskRunResut.RunResult = r.RunResult;
-                reportTestTaskRunResut.RunState = r.RunState;
+                ReportTestTaskRunResult reportTestTaskRunResult = new ReportTestTaskRunResult();
+                reportTestTaskRunResult.StartTime = r.StartTime;
+                reportTestTaskRunResult.EndTime = r.EndTime;
+                reportTestTaskRunResult.RunResult = r.RunResult;
+                reportTestTaskRunResult.RunState = r.RunState;
 
-                reportTestTaskRunResut.ReportTestConfigurations = new List<ReportTestConfiguration>();
+                reportTestTaskRunResult.ReportTestConfigurations = new List<ReportTestConfiguration>();
                 // Each task result is matched to its matrix item by Uuid.
                 int index = clientSubmitContext.TestPlan.SelectedConfigurationMatrixItems.FindIndex(0, it => it.Uuid == r.SelectedConfigurationMatrixItemUuid);
                 // The i-th matrix element is paired with the i-th selected configuration by
@@ -161,10 +161,10 @@ namespace Keysight.TestingLab.API.Services
                     ReportTestConfiguration reportTestConfiguration = new ReportTestConfiguration();
                     reportTestConfiguration.ConfKey = clientSubmitContext.TestPlan.SelectedConfigurations[i].Configuration.Name;
                     reportTestConfiguration.ConfValue = clientSubmitContext.TestPlan.SelectedConfigurations[i].Configuration.AvailableList[clientSubmitContext.TestPlan.SelectedConfigurationMatrixItems[index].SelectedConfigurationMatrixItemElements[i].CurrentSelectedIndex];
-                    reportTestTaskRunResut.ReportTestConfigurations.Add(reportTestConfiguration);
+                    reportTestTaskRunResult.ReportTestConfigurations.Add(reportTestConfiguration);
                 }
 
-                reportTestTaskRunResut.ReportBlockRunResultList = r.BlockResultList.Select(block =>
+                reportTestTaskRunResult.ReportBlockRunResultList = r.BlockResultList.Select(block =>
                 {
                     ReportTestBlockRunResult reportTestBlockRunResult = new ReportTestBlockRunResult();
                     reportTestBlockRunResult.StartTime = block.StartTime;
@@ -176,7 +176,7 @@ namespace Keysight.TestingLab.API.Services
                     return reportTestBlockRunResult;
                 }).ToList();
 
-                return reportTestTaskRunResut;
+                return reportTestTaskRunResult;
             }).ToList();
 
             return reportTestJobRunResult;

@@ -35,6 +35,6 @@ namespace Keysight.TestingLab.Common.Contexts
         /// Starts with an empty list so callers can add ids without a null check.
         /// </summary>
         public CheckoutResource() => ResourceUuids = new List<String>();
-        #endregion Construtors
+        #endregion Constructors
     }
 }

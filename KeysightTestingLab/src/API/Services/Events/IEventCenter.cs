@@ -7,7 +7,7 @@ namespace Keysight.TestingLab.API.Services.Events
     {
         string RegisterEvent(ITestingLabCallableEvent eventHandler);
 
-        void MessageReceived(EventMessageContext reponse);
+        void MessageReceived(EventMessageContext response);
     }
 
     public interface ITestingLabCallableEvent
