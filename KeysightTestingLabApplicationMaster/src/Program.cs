@@ -43,16 +43,13 @@ namespace Keysight.TestingLab.ApplicationMaster.Example
 
             // The configuration index is the position of testConf in the test plan's selected
             // items, or -1 when it is not among them.
-            AMRMStartWSContext result = AMRMStartWSContext.GetBuilder().UseWorkerService(workerService).RunIn(img).WithClientSubmitContext(csc).WithTestConfigurationIndex(testPlan.SelectedConfigurationMatrixItems.IndexOf(testConf)).OperateResource(dut1).WithExtras(dict).Build();
-
-
-            return result;
+            return AMRMStartWSContext.GetBuilder().UseWorkerService(workerService).RunIn(img).WithClientSubmitContext(csc).WithTestConfigurationIndex(testPlan.SelectedConfigurationMatrixItems.IndexOf(testConf)).OperateResource(dut1).WithExtras(dict).Build();
         }
 
         public override ITestingLabPipeline DefinePipeline()
         {
             log.Info("define pipeline");
-            ITestingLabPipeline result = new TestingLabPipeline(this.testingLabServiceContext)
+            return new TestingLabPipeline(this.testingLabServiceContext)
               .AppendStep("Copy Artifacts", context =>
               {
                   log.Info("Test Suites:");
@@ -93,10 +90,9 @@ namespace Keysight.TestingLab.ApplicationMaster.Example
               .AppendStep("Run Test", async (context) =>
               {
 
-                  TestPlan testplan = this.testingLabServiceContext.GetService<TestPlan>();
                   // Pauses the step for ten seconds before the resource list is read; this blocks
                   // the thread even though the step is async.
-                  Thread.Sleep(+10000);
+                  Thread.Sleep(10000);
                   ResourceManagerService resourceManagerService = this.testingLabServiceContext.GetService<ResourceManagerService>();
                   List<Resource> flatResources = resourceManagerService.GetResources();
                   ClientSubmitContext csc = this.testingLabServiceContext.GetService<ClientSubmitContext>();
@@ -166,8 +162,6 @@ namespace Keysight.TestingLab.ApplicationMaster.Example
 
               })
               .Complete();
-            return result;
-
         }
 
     }

@@ -54,7 +54,7 @@ namespace Keysight.TestingLab.BuildWorkerService.Example
             ProcessStartInfo psi = new ProcessStartInfo();
             psi.FileName = "powershell.exe";
             psi.Arguments = String.Format("-executionpolicy unrestricted \"{0}\" -WorkerServiceUrl {1} -UpdateProgressUrl {2}", @".\pstest.ps1", "http://localhost:" + cc.ListeningPort, "/api/Progress");
-            using Process p = System.Diagnostics.Process.Start(psi);
+            using Process p = Process.Start(psi);
             // Blocks with no timeout; the task ends only when the script exits.
             p.WaitForExit();
             WSRunResult wsr = new WSRunResult();

@@ -22,8 +22,7 @@ namespace Keysight.TestingLab.TestWorkerService.Example
                 UpdateProgress((i + 1) * 10);
             }
 
-            WSRunResult wsr = new WSRunResult();
-            return wsr;
+            return new WSRunResult();
         }
     }
 }

@@ -36,10 +36,8 @@ namespace Keysight.TestingLab.API
                     pipeline = DefinePipeline();
                     testingLabServiceContext.AddService<ITestingLabPipeline>(pipeline);
                     ClientSubmitContext csc = testingLabServiceContext.GetService<ClientSubmitContext>();
-                    TestPlan testPlan = csc.TestPlan;
-                    TestJob testJob = csc.TestJob;
-                    testJob.TestPlan = testPlan;
-                    pipeline.Start(testJob);
+                    csc.TestJob.TestPlan = csc.TestPlan;
+                    pipeline.Start(csc.TestJob);
                     await pipeline.WaitAsync();
                     pipeline.Finished();
                     LocalNodeManagerService localNodeManagerService = testingLabServiceContext.GetService<LocalNodeManagerService>();

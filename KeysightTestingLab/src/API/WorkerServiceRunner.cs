@@ -46,14 +46,12 @@ namespace Keysight.TestingLab.API
         {
             if (string.IsNullOrEmpty(localNodeManagerPort))
                 throw new ArgumentNullException("Local Node Manager's Port should not be null or empty.");
-            int port;
-            if (!int.TryParse(localNodeManagerPort, out port))
+            if (!int.TryParse(localNodeManagerPort, out _))
             {
                 throw new ArgumentException(string.Format("Invalid Local Node Manager's Port:{0} The port should not a number.", localNodeManagerPort));
             }
             var client = RestClientBuilder.Build("http://localhost:" + localNodeManagerPort);
-            var localNodeManagerService = new LocalNodeManagerService(TestingLabServiceContext.Instance, client);
-            return localNodeManagerService;
+            return new LocalNodeManagerService(TestingLabServiceContext.Instance, client);
         }
         public static void Run(Type type, string[] args)
         {
@@ -84,12 +82,11 @@ namespace Keysight.TestingLab.API
                 WebServer = new InternalRestServer(TestingLabServiceContext.GetService<ConfigurationContext>());
                 StatusSender = new ApplicationMasterStatusSender();
                 base.Run();
-                TimeSpan interval = TimeSpan.FromSeconds(1);
                 RetryHelper.Do(() =>
                 {
                     if (!WebServer.IsRunning)
                         throw new InvalidOperationException("Server is not started");
-                }, interval, 5);
+                }, TimeSpan.FromSeconds(1), 5);
                 localNodeManagerService.RegisterWorkerService();
                 string resourceManagerServiceUrl = localNodeManagerService.GetResourceManagerServiceUrl();
                 if(string.IsNullOrEmpty(resourceManagerServiceUrl))

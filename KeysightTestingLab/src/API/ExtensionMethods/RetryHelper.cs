@@ -54,19 +54,10 @@ namespace Keysight.TestingLab.API.ExtensionMethods
         /// </summary>
         internal static async Task RunAsyncWithRetry(this Action action, TimeSpan timeSpan, int retryCount)
         {
-
-            Task t = Task.Run(() =>
+            await Task.Run(() =>
             {
                 RetryHelper.Do(action, timeSpan, retryCount);
-            });
-            try
-            {
-                await t.ConfigureAwait(false);
-            }
-            catch (Exception)
-            {
-                throw;
-            }
+            }).ConfigureAwait(false);
         }
     }
 }

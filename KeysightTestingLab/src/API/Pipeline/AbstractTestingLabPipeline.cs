@@ -105,7 +105,7 @@ namespace Keysight.TestingLab.API.Pipeline
         {
             // This drops the head and the tail, so it lists the appended steps only after
             // Complete. Before that, the last appended step is left out.
-            return blocks.Skip(1).Take(blocks.Count - 2).Select(r => r.ToString()).ToList();
+            return blocks.Skip(1).Take(blocks.Count - 2).ToList();
         }
 
         /// <summary>

@@ -16,8 +16,7 @@ namespace Keysight.TestingLab.API.RestControllers
 
         public void Put()
         {
-            var instance = ApplicationMasterRunner.Instance;
-            instance.Stop();
+            ApplicationMasterRunner.Instance.Stop();
         }
     }
 }

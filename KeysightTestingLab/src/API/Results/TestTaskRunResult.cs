@@ -53,9 +53,7 @@ namespace Keysight.TestingLab.API.Results
         {
             // Case-sensitive first match. A block with a null Name throws NullReferenceException
             // here.
-            var result = _blockResultList.Where(r => r.Name.Equals(name)).FirstOrDefault();
-
-            return result;
+            return _blockResultList.Where(r => r.Name.Equals(name)).FirstOrDefault();
         }
 
         /// <summary>

@@ -58,10 +58,7 @@ namespace Keysight.TestingLab.API.Services
             request.JsonSerializer = NewtonsoftJsonSerializer.Default;
 
             // Unlike the registration calls, this runs even in DebugMode.
-            var response = restClient.Execute<NMEnvironmentContext>(request);
-
-            var nmEnvironmentContext = response.Data;
-            return nmEnvironmentContext;
+            return restClient.Execute<NMEnvironmentContext>(request).Data;
         }
 
         public void RegisterApplicationMaster()
@@ -92,10 +89,7 @@ namespace Keysight.TestingLab.API.Services
             request.JsonSerializer = NewtonsoftJsonSerializer.Default;
 
             // The raw response body is returned without deserializing it.
-            var response = restClient.Execute(request);
-
-            var contextUrl = response.Content;
-            return contextUrl;
+            return restClient.Execute(request).Content;
         }
 
         public void Shutdown()
@@ -104,7 +98,7 @@ namespace Keysight.TestingLab.API.Services
             request.RequestFormat = RestSharp.DataFormat.Json;
             request.JsonSerializer = NewtonsoftJsonSerializer.Default;
 
-            var response = restClient.Execute(request);
+            restClient.Execute(request);
         }
 
         internal void WorkerServiceExecutionFinished(WSRunResult runResult)
@@ -116,7 +110,7 @@ namespace Keysight.TestingLab.API.Services
 
             // context may be absent, as in DebugMode, in which case Uuid is sent as null.
             request.AddBody(new WSNMExecutionFinishedContext { Uuid = context?.Uuid, ApplicationId = string.IsNullOrEmpty(configuration.ApplicationId) ? "" : configuration.ApplicationId, UuidOfWorkerService = configuration.WorkerServiceUuid, RunResult = runResult });
-            var response = restClient.Execute(request);
+            restClient.Execute(request);
         }
 
         internal void ApplicationMasterExecutionFinished()
@@ -130,7 +124,7 @@ namespace Keysight.TestingLab.API.Services
             request.JsonSerializer = NewtonsoftJsonSerializer.Default;
 
             request.AddBody(new AMNMExecutionFinishedContext { ApplicationId = context.TestJob.ApplicationId, Csc = context, TestJobUuid = context.TestJob.Uuid, RunResult = pipeline.RunResult });
-            var response = restClient.Execute(request);
+            restClient.Execute(request);
         }
 
         internal ReportTestJobRunResult convert(TestJobRunResult testJobRunResult, ClientSubmitContext clientSubmitContext)

@@ -62,9 +62,7 @@ namespace Keysight.TestingLab.API.Services
                 JsonSerializer = NewtonsoftJsonSerializer.Default,
             };
 
-            var serializedContext = (CheckinResource)context;
-
-            req.AddBody(serializedContext);
+            req.AddBody(context);
 
             return restClient.Execute(req).IsSuccessful;
         }
@@ -81,8 +79,7 @@ namespace Keysight.TestingLab.API.Services
                 RequestFormat = DataFormat.Json,
                 JsonSerializer = NewtonsoftJsonSerializer.Default,
             };
-            var serializedContext = (CheckoutResource)requestResource;
-            req.AddBody(serializedContext);
+            req.AddBody(requestResource);
             log.Info("RequestResourceInternal Started");
             var response = restClient.Execute<CheckoutResource>(req);
             log.Info("RequestResourceInternal Finished");
@@ -278,9 +275,7 @@ namespace Keysight.TestingLab.API.Services
         /// </summary>
         public List<Resource> GetResources()
         {
-            var resources = GetEnumerableResources().Flatten((res) => res.ResourceChildren);
-
-            return resources.ToList(); 
+            return GetEnumerableResources().Flatten((res) => res.ResourceChildren).ToList();
         }
     }
 }

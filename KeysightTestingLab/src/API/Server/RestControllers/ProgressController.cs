@@ -25,8 +25,7 @@ namespace Keysight.TestingLab.API.Server.RestControllers
         
         public ProgressReportContext Get()
         {
-            ProgressReportContext progressReport = serviceRunner.GetProgressReport();
-            return progressReport;
+            return serviceRunner.GetProgressReport();
         }
 
         [HttpPost]
